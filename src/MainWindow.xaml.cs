@@ -1,7 +1,11 @@
+using MCDx7000_FactorySettingsEditor.Converter;
 using MCDx7000_FactorySettingsEditor.View;
 using System;
+using System.Linq;
+using System.Net;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 
 namespace MCDx7000_FactorySettingsEditor
@@ -27,6 +31,18 @@ namespace MCDx7000_FactorySettingsEditor
 
         private void DataGridCell_MouseMove(object sender, MouseEventArgs e)
         {
+        }
+
+        /// <summary>
+        /// IPAddress, Resolution and Cropping have no text conversion of their own, so their
+        /// generated columns convert through ValueToString.
+        /// </summary>
+        private void DgrdDevices_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
+        {
+            if (e.PropertyType == typeof(IPAddress) || typeof(Resolution).IsAssignableFrom(e.PropertyType))
+            {
+                ((e.Column as DataGridBoundColumn).Binding as Binding).Converter = new ValueToString();
+            }
         }
 
         /// <summary>
@@ -57,8 +73,15 @@ namespace MCDx7000_FactorySettingsEditor
             (sender as DataGridCell).IsEditing = true;
         }
 
+        /// <summary>
+        /// Dropped files load as if chosen in the open dialog.
+        /// </summary>
         private void Window_Drop(object sender, DragEventArgs e)
         {
+            if (e.Data.GetData(DataFormats.FileDrop) is string[] files)
+            {
+                (DataContext as ViewModel).LoadSettings.Execute(files.ToList());
+            }
         }
     }
 }
