@@ -69,13 +69,11 @@ namespace MCDx7000_FactorySettingsEditor
                 value = new string(value.Where(c => !invalidChars.Contains(c)).ToArray());
 
 
-                // The .bin suffix is checked before spaces are removed. For example, "a .bin "
-                // becomes "a.bin.bin".
-                if (!value.EndsWith(".bin", StringComparison.OrdinalIgnoreCase))
-                    value += ".bin";
-
                 //Automatically remove spaces
                 value = value.Replace(" ", "");
+
+                if (!value.EndsWith(".bin", StringComparison.OrdinalIgnoreCase))
+                    value += ".bin";
 
                 SetField(ref FileNameProperty, value);
             }
@@ -859,10 +857,9 @@ namespace MCDx7000_FactorySettingsEditor
             Netmask.GetAddressBytes().CopyTo(outStream, 52);
             DestionationIp.GetAddressBytes().CopyTo(outStream, 56);
 
-            // Int32 literals give 4 bytes, so after Reverse, CopyTo writes 4 bytes and spills into
-            // the next field. Later writes at 62, 171 and so on overwrite the extra bytes, so
-            // write order matters here.
-            BitConverter.GetBytes(50004).Reverse().ToArray().CopyTo(outStream, 60);
+            // Int32 literals give 4 bytes and spill into the next field, so the 16-bit fields take
+            // ushort values. The zero writes below still spill, and later writes overwrite them.
+            BitConverter.GetBytes((ushort)50004).Reverse().ToArray().CopyTo(outStream, 60);
             BitConverter.GetBytes(StreamingPort).Reverse().ToArray().CopyTo(outStream, 62);
             outStream[64] = Convert.ToByte(EnableStream);
             outStream[65] = Convert.ToByte(Codec);
@@ -920,11 +917,9 @@ namespace MCDx7000_FactorySettingsEditor
             BitConverter.GetBytes(0).Reverse().ToArray().CopyTo(outStream, 169);
             BitConverter.GetBytes(0).Reverse().ToArray().CopyTo(outStream, 171);
 
-            // 1920 is written at 173 as 4 bytes, then 1080 at 175 overwrites the low two bytes.
-            // Bytes 177 and 178 are then cleared, so 173–178 end up holding the two 16-bit values
-            // and zeros.
-            BitConverter.GetBytes(1920).Reverse().ToArray().CopyTo(outStream, 173);
-            BitConverter.GetBytes(1080).Reverse().ToArray().CopyTo(outStream, 175);
+            // 173–176 hold 1920 and 1080 as 16-bit values, 177 and 178 zeros.
+            BitConverter.GetBytes((ushort)1920).Reverse().ToArray().CopyTo(outStream, 173);
+            BitConverter.GetBytes((ushort)1080).Reverse().ToArray().CopyTo(outStream, 175);
             outStream[177] = 0;
             outStream[178] = 0;
 
@@ -995,9 +990,8 @@ namespace MCDx7000_FactorySettingsEditor
 
             try
             {
-                // Reads 30 bytes although 32 are written. The trailing pad spaces are kept in
-                // Name.
-                cameraSetting.Name = new ASCIIEncoding().GetString(factoryDefaultBytes.Skip(0x10).Take(30).ToArray());
+                // The trailing pad spaces are kept in Name.
+                cameraSetting.Name = new ASCIIEncoding().GetString(factoryDefaultBytes.Skip(0x10).Take(32).ToArray());
                 cameraSetting.Ip = new IPAddress(factoryDefaultBytes.Skip(0x30).Take(4).ToArray());
                 cameraSetting.Netmask = new IPAddress(factoryDefaultBytes.Skip(0x34).Take(4).ToArray());
                 cameraSetting.DestionationIp = new IPAddress(factoryDefaultBytes.Skip(0x38).Take(4).ToArray());

@@ -38,6 +38,18 @@ public class CameraSettingTests
     }
 
     [Fact]
+    public void FixedFieldsNamesAndFileNamesComeOutWhole()
+    {
+        byte[] bytes = new CameraSetting().ToFactoryDefault();
+        Assert.Equal(new byte[] { 0xC3, 0x54 }, bytes[60..62]);
+        Assert.Equal(new byte[] { 0x07, 0x80, 0x04, 0x38 }, bytes[173..177]);
+
+        string name = new string('x', 32);
+        Assert.Equal(name, CameraSetting.FromFactoryDefault(new CameraSetting { Name = name }.ToFactoryDefault()).Name);
+        Assert.Equal("cam.bin", new CameraSetting { FileName = "cam.bin " }.FileName);
+    }
+
+    [Fact]
     public void SettersKeepValuesInTheirRules()
     {
         var camera = new CameraSetting { FrameRate = 31, Gamma = 1, Brightness = 15, Sharpness = 101 };
