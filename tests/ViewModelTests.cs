@@ -24,6 +24,10 @@ public class ViewModelTests
         added.DestionationIp = IPAddress.Parse("239.1.1.5");
         vm.AddCamera.Execute(null);
         Assert.Equal(IPAddress.Parse("239.1.1.77"), vm.SettingsList[3].DestionationIp);
+
+        vm.DouplicateSelectedCamera.Execute(added);
+        vm.AddCamera.Execute(null);
+        Assert.Equal(Path.GetFileNameWithoutExtension(vm.SettingsList[3].FileName) + "(1).bin", vm.SettingsList[5].FileName);
     }
 
     [Fact]

@@ -96,26 +96,12 @@ namespace MCDx7000_FactorySettingsEditor.View
         {
             CameraSetting newSettings = new CameraSetting();
 
-            //check for duplicate names from default name
-            int index = 1;
-
-            // A default name that is taken gets a counter appended, e.g. "name(1)", then
-            // "name(2)", until it is unique.
-            string fileNameBase = Path.GetFileNameWithoutExtension(newSettings.FileName);
-            while (SettingsList.Any(set => set.FileName == newSettings.FileName))
-            {
-                newSettings.FileName = $"{fileNameBase}({index})";
-                index++;
-            }
-
             //automatically adjust settings for a quick setup
             CameraSetting lastItem = SettingsList.Last();
             // Last() throws on an empty list rather than returning null; removal keeps at least
             // one entry, so the list is never empty here.
             if (lastItem != null)
             {
-                // Cloning the last entry replaces the object built above, so the unique name found
-                // in the loop is not kept.
                 newSettings = lastItem.Clone();
 
                 //automatically change IP Adress of the last camera by 1 
@@ -142,6 +128,18 @@ namespace MCDx7000_FactorySettingsEditor.View
                 newSettings.StreamingPort += 1;
                 newSettings.Name += "_Copy";
 
+            }
+
+            //check for duplicate file names
+            int index = 1;
+
+            // A file name that is taken gets a counter appended, e.g. "name(1)", then
+            // "name(2)", until it is unique.
+            string fileNameBase = Path.GetFileNameWithoutExtension(newSettings.FileName);
+            while (SettingsList.Any(set => set.FileName == newSettings.FileName))
+            {
+                newSettings.FileName = $"{fileNameBase}({index})";
+                index++;
             }
             SettingsList.Add(newSettings);
         }
