@@ -645,18 +645,17 @@ namespace MCDx7000_FactorySettingsEditor
                 if (value.OffsetY % resolutionStepSize != 0)
                     value.OffsetY = (UInt16)(value.OffsetY - value.OffsetY % resolutionStepSize);
 
+                // A crop that extends past 1920x1080 is replaced by the full frame, not clipped.
+                if (value.Width+value.OffsetX > maxResX)
+                    value = new Cropping(0, 0, maxResX, maxResY);
+                if (value.Height + value.OffsetY > maxResY)
+                    value = new Cropping(0, 0, maxResX, maxResY);
+
                 //resolution width must be max cropping width
                 if (value.Width < this.Resolution.Width)
                     this.Resolution.Width = value.Width;
                 if (value.Height < this.Resolution.Height)
                     this.Resolution.Height = value.Height;
-
-                // A crop that extends past 1920x1080 is replaced by the full frame, not clipped.
-                // Resolution has already been reduced to the old crop size by then.
-                if (value.Width+value.OffsetX > maxResX)
-                    value = new Cropping(0, 0, maxResX, maxResY);
-                if (value.Height + value.OffsetY > maxResY)
-                    value = new Cropping(0, 0, maxResX, maxResY);
 
                 SetField(ref CroppingProperty, value);
             }

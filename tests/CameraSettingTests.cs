@@ -68,7 +68,7 @@ public class CameraSettingTests
         camera.Resolution = new Resolution(1280, 720);
         camera.Cropping = new Cropping(800, 0, 1200, 1080);
         Assert.Equal("0, 0, 1920, 1080", camera.Cropping.ToString());
-        Assert.Equal("1200, 720", camera.Resolution.ToString());
+        Assert.Equal("1280, 720", camera.Resolution.ToString());
 
         camera.TimeSync = TimeSyncEnum.PTP;
         Assert.Equal(TransportProtocolEnum.AVB, camera.TransportProtocol);
