@@ -981,7 +981,7 @@ namespace MCDx7000_FactorySettingsEditor
         /// <summary>
         /// Parses the layout written by ToFactoryDefault, with offsets in hex. It goes through the
         /// setters, so their clamping and protocol side effects apply. Any exception stops parsing
-        /// and returns a partly filled object with defaults for everything not yet read.
+        /// and returns null.
         /// </summary>
         public static CameraSetting FromFactoryDefault(byte[] factoryDefaultBytes)
         {
@@ -1075,7 +1075,7 @@ namespace MCDx7000_FactorySettingsEditor
 
             }
 
-            return cameraSetting;
+            return null;
         }
     }
 
