@@ -588,7 +588,7 @@ namespace MCDx7000_FactorySettingsEditor
         }
 
         //Resolution
-        private Resolution ResolutionProperty = new Resolution(1920, 1080);
+        private Resolution ResolutionProperty = new Resolution(maxResX, maxResY);
         public Resolution Resolution
         {
             get
@@ -626,7 +626,7 @@ namespace MCDx7000_FactorySettingsEditor
 
         //CROPPING
 
-        private Cropping CroppingProperty = new Cropping(0,0,1920,1080);
+        private Cropping CroppingProperty = new Cropping(0,0,maxResX,maxResY);
         public Cropping Cropping
         {
             get
@@ -917,8 +917,8 @@ namespace MCDx7000_FactorySettingsEditor
             BitConverter.GetBytes(0).Reverse().ToArray().CopyTo(outStream, 171);
 
             // 173–176 hold 1920 and 1080 as 16-bit values, 177 and 178 zeros.
-            BitConverter.GetBytes((ushort)1920).Reverse().ToArray().CopyTo(outStream, 173);
-            BitConverter.GetBytes((ushort)1080).Reverse().ToArray().CopyTo(outStream, 175);
+            BitConverter.GetBytes(maxResX).Reverse().ToArray().CopyTo(outStream, 173);
+            BitConverter.GetBytes(maxResY).Reverse().ToArray().CopyTo(outStream, 175);
             outStream[177] = 0;
             outStream[178] = 0;
 
