@@ -429,7 +429,6 @@ namespace MCDx7000_FactorySettingsEditor
             for (int i = 4; i < input.Length; i++)
             {
                 // equivalent to: hash = 65599*hash + input[i];
-                var c = input[i];
                 // hash*65599 written as shifts, since 65599 = 2^16 + 2^6 - 1. The uint arithmetic
                 // wraps on overflow. That is intended and must stay unchecked.
                 hash = input[i] + (hash << 6) + (hash << 16) - hash;
@@ -866,7 +865,7 @@ namespace MCDx7000_FactorySettingsEditor
             // Bitrate in Mbit/s is converted to steps of 16000 bit/s. For example, 20 gives
             // 20,000,000 / 16000 = 1250. Bitrate * 1000 * 1000 is int arithmetic and overflows
             // above 2147.
-            BitConverter.GetBytes((short)Convert.ToUInt32((Bitrate * 1000 * 1000) / compressionStepSize)).ToArray().CopyTo(outStream, 67);
+            BitConverter.GetBytes((short)Convert.ToUInt32((Bitrate * 1000 * 1000) / compressionStepSize)).CopyTo(outStream, 67);
             outStream[69] = Convert.ToByte(99);
 
             BitConverter.GetBytes(Resolution.Width).Reverse().ToArray().CopyTo(outStream, 70);
@@ -994,18 +993,15 @@ namespace MCDx7000_FactorySettingsEditor
                 cameraSetting.Ip = new IPAddress(factoryDefaultBytes.Skip(0x30).Take(4).ToArray());
                 cameraSetting.Netmask = new IPAddress(factoryDefaultBytes.Skip(0x34).Take(4).ToArray());
                 cameraSetting.DestionationIp = new IPAddress(factoryDefaultBytes.Skip(0x38).Take(4).ToArray());
-                BitConverter.ToUInt16(factoryDefaultBytes.Skip(0x3C).Take(2).Reverse().ToArray(), 0);
                 // The backing field is set directly, so no hash update happens here. Later setters
                 // refresh it.
                 cameraSetting.StreamingPortProperty = BitConverter.ToUInt16(factoryDefaultBytes.Skip(0x3E).Take(2).Reverse().ToArray(), 0);
                 cameraSetting.EnableStream = Convert.ToBoolean(factoryDefaultBytes[0x40]);
                 cameraSetting.Codec = (Codec)factoryDefaultBytes[0x41];
-                Convert.ToUInt16(factoryDefaultBytes[0x42]);
                 UInt16 rawBitrate = BitConverter.ToUInt16(factoryDefaultBytes.Skip(0x43).Take(2).ToArray(), 0);
                 // The inverse of the write: 1250 * 16000 / 1,000,000 = 20. Rounding on write means
                 // values may not round-trip exactly.
                 cameraSetting.Bitrate = (UInt16)((rawBitrate * compressionStepSize) / 1000 / 1000);
-                Convert.ToUInt16(factoryDefaultBytes[0x45]);
                 // Resolution is set before Cropping, so it is checked against the current crop at
                 // that point. Only then is Cropping read.
                 cameraSetting.Resolution = new Resolution(BitConverter.ToUInt16(factoryDefaultBytes.Skip(0x46).Take(2).Reverse().ToArray(), 0), BitConverter.ToUInt16(factoryDefaultBytes.Skip(0x48).Take(2).Reverse().ToArray(), 0));
@@ -1014,7 +1010,6 @@ namespace MCDx7000_FactorySettingsEditor
                     BitConverter.ToUInt16(factoryDefaultBytes.Skip(0x4C).Take(2).Reverse().ToArray(), 0),
                     BitConverter.ToUInt16(factoryDefaultBytes.Skip(0x4E).Take(2).Reverse().ToArray(), 0),
                     BitConverter.ToUInt16(factoryDefaultBytes.Skip(0x50).Take(2).Reverse().ToArray(), 0));
-                BitConverter.ToUInt16(factoryDefaultBytes.Skip(0x50).Take(2).Reverse().ToArray(), 0);
                 cameraSetting.Monochrome = Convert.ToBoolean(factoryDefaultBytes[0x52]);
                 cameraSetting.Mirroring = (Mirror)factoryDefaultBytes[0x53];
                 // Only bits 0 and 1 of byte 0x53 decide mirroring. Other bits show up only in
@@ -1022,7 +1017,7 @@ namespace MCDx7000_FactorySettingsEditor
                 cameraSetting.MirroringHor = (factoryDefaultBytes[0x53] & 0b1) != 0;
                 cameraSetting.MirroringVer = (factoryDefaultBytes[0x53] & 0b10) != 0;
                 cameraSetting.Dhcp = Convert.ToBoolean(factoryDefaultBytes[0x55]);
-                cameraSetting.FrameRate = Convert.ToUInt16(MCDx7000_FactorySettingsEditor.Converter.FpsToReg.FromReg(BitConverter.ToUInt16(factoryDefaultBytes.Skip(0x56).Take(2).Reverse().ToArray(), 0)));
+                cameraSetting.FrameRate = MCDx7000_FactorySettingsEditor.Converter.FpsToReg.FromReg(BitConverter.ToUInt16(factoryDefaultBytes.Skip(0x56).Take(2).Reverse().ToArray(), 0));
                 cameraSetting.Brightness = factoryDefaultBytes[0x58];
                 cameraSetting.Gamma = factoryDefaultBytes[0x59];
                 cameraSetting.Sharpness = factoryDefaultBytes[0x5A];

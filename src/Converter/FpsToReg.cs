@@ -9,7 +9,7 @@ namespace MCDx7000_FactorySettingsEditor.Converter
         /// </summary>
         public static ushort FromReg(ushort registerValue)
         {
-            return (ushort)((ushort)Array.IndexOf<ushort>(LookUp, registerValue)+1);
+            return (ushort)(Array.IndexOf<ushort>(LookUp, registerValue)+1);
         }
 
         /// <summary>
@@ -17,7 +17,7 @@ namespace MCDx7000_FactorySettingsEditor.Converter
         /// </summary>
         public static ushort ToReg(ushort frameRate)
         {
-            return LookUp[Convert.ToInt32(frameRate) - 1];
+            return LookUp[frameRate - 1];
         }
         /// <summary>
         /// Index i holds the register value for a frame rate of i + 1, so entry 0 is 1 fps.
