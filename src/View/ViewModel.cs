@@ -242,8 +242,6 @@ namespace MCDx7000_FactorySettingsEditor.View
 
             //read the raw data, deserialize it and add it to the list in the view
 
-            List<byte[]> rawData = new List<byte[]>();
-
             foreach (var fileName in fileNames)
             {
 
@@ -251,7 +249,6 @@ namespace MCDx7000_FactorySettingsEditor.View
                 try
                 {
                     byte[] myFile = File.ReadAllBytes(fileName);
-                    rawData.Add(myFile);
                     CameraSetting camSet = CameraSetting.FromFactoryDefault(myFile);
 
                     if (camSet != null)
@@ -333,7 +330,7 @@ namespace MCDx7000_FactorySettingsEditor.View
                     }
                     else
                     {
-                        Log.Add(("No folder selected. Please select a folder first"));
+                        Log.Add("No folder selected. Please select a folder first");
                     }
                 }
             }
