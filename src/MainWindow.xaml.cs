@@ -24,7 +24,7 @@ namespace MCDx7000_FactorySettingsEditor
         /// Records the column under the pointer when the mouse is released; Header is assumed to be
         /// set on every column.
         /// </summary>
-        private void DgrdDevices_SelectionChanged(object sender, MouseButtonEventArgs e)
+        private void DgrdDevices_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
             (DataContext as ViewModel).SelectedColumn = DgrdDevices?.CurrentColumn?.Header.ToString();
         }
